@@ -61,6 +61,11 @@ public b4p(string[] args)
             if (Environment.OSVersion.Platform != PlatformID.WinCE)
                 cPPC = "false";
         }
+        else if (b4pdir.StartsWith("file:/"))
+        {
+            b4pdir = b4pdir.Remove(0,5);
+            cPPC = "false";
+        }
         #region Main Sub
         var__main_args = args;
         initialize();
