@@ -155,8 +155,8 @@ public class b4pTests
     [Test]
     public void WeekdayAndMonthNames()
     {
-        Refresh(Steps("datetime", "2026-1-05 15:00", "2026-2-10 15:00", "2013-8-07 15:00", "2026-3-01 15:00"));
-        CollectionAssert.AreEqual(new string[] { "Понедельник", "Вторник", "Среда", "Воскресенье" }, Pages("day"));
-        CollectionAssert.AreEqual(new string[] { "05 января", "10 февраля", "07 августа", "01 марта" }, Pages("datetime"));
+        Refresh(Steps("datetime", "2026-1-05 15:00", "2026-2-10 15:00", "2013-8-07 15:00", "2026-12-10 15:00"));
+        CollectionAssert.AreEqual(new string[] { "Понедельник", "Вторник", "Среда", "Четверг" }, Pages("day"));
+        CollectionAssert.AreEqual(new string[] { "05 января", "10 февраля", "07 августа", "10 декабря" }, Pages("datetime"));
     }
 }

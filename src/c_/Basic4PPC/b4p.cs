@@ -285,7 +285,7 @@ var__main_dayName = "Воскресенье";
 }
 __main_registry.SetStringValue("Software\\Microsoft\\CHome\\rp5weather\\Page"+page,"day",var__main_dayName);
 __main_registry.SetStringValue("Security\\CHome\\DefaultSettings\\rp5weather\\Page"+page,"day",var__main_dayName);
-var__main_dayNumber = Other.SubString(dateText, 7, 2);
+var__main_dayNumber = Other.SubString(dateText, dateText.IndexOf(" ",0)-2, 2);
 string monthName = var__main_mounth[(int)(double.Parse(Other.SubString(dateText, 5, 2).Replace("-",""), cul)-1)];
 var__main_monthName = (monthName == null ? "" : monthName);
 __main_registry.SetStringValue("Software\\Microsoft\\CHome\\rp5weather\\Page"+page,"datetime",var__main_dayNumber+var__main_monthName);
