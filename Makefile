@@ -7,23 +7,22 @@ XVFB = $(if $(DISPLAY),,xvfb-run -a)
 
 all: build/b4p.exe build/config.txt build/rp5.exe
 
-build/HTTP.dll: stubs/HTTP/HTTP.cs
+build:
 	mkdir -p build
+
+build/HTTP.dll: stubs/HTTP/HTTP.cs | build
 	$(MCS) -target:library -out:$@ $<
 
-build/Registry.dll: stubs/Registry/Registry.cs
-	mkdir -p build
+build/Registry.dll: stubs/Registry/Registry.cs | build
 	$(MCS) -target:library -out:$@ $<
 
 build/b4p.exe: src/c_/Basic4PPC/b4p.cs stubs/Basic4ppc/Dbasic.cs build/HTTP.dll build/Registry.dll
 	$(MCS) -target:winexe -r:System.Windows.Forms -r:System.Drawing -r:build/HTTP.dll -r:build/Registry.dll -out:$@ src/c_/Basic4PPC/b4p.cs stubs/Basic4ppc/Dbasic.cs
 
-build/config.txt: src/c_/Basic4PPC/config.txt
-	mkdir -p build
+build/config.txt: src/c_/Basic4PPC/config.txt | build
 	cp $< $@
 
-build/rp5.exe: stubs/rp5/Server.cs
-	mkdir -p build
+build/rp5.exe: stubs/rp5/Server.cs | build
 	$(MCS) -out:$@ $<
 
 build/tests.dll: tests/b4pTests.cs build/b4p.exe build/rp5.exe build/config.txt
