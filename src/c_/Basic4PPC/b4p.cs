@@ -388,8 +388,8 @@ public bool ShowError(System.Exception ex, string subName)
         }
         return true;
     }
-    foreach (var t in disabledTimersList){
-        ((System.Windows.Forms.Timer)t).Enabled = true;
+    foreach (System.Windows.Forms.Timer t in disabledTimersList){
+        t.Enabled = true;
     }
     return false;
 }
