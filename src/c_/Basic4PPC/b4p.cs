@@ -34,7 +34,7 @@ HTTP.WebRequest __main_request;
 HTTP.WebResponse __main_response;
 Registry.Registry __main_registry;
 string[,] var__main_weather;
-string[] var__main_mounth;
+string[] var__main_month;
 int err__main_parse;
 int err__main_update;
 string var__main_temp = "";
@@ -88,8 +88,8 @@ private void AddRuntimeEvent(string name, string eventName, string subName)
 ///globals
 private string _globals(){
 var__main_weather = new string[4,13];
-var__main_mounth = new string[12];
-var__main_mounth = new string[]{" января"," февраля"," марта"," апреля"," мая"," июня"," июля"," августа"," сентября"," октября"," ноября"," декабря"};
+var__main_month = new string[12];
+var__main_month = new string[]{" января"," февраля"," марта"," апреля"," мая"," июня"," июля"," августа"," сентября"," октября"," ноября"," декабря"};
 return "";}
 ///__main_parse
 private string __main_parse(){
@@ -286,7 +286,7 @@ var__main_dayName = "Воскресенье";
 __main_registry.SetStringValue("Software\\Microsoft\\CHome\\rp5weather\\Page"+page,"day",var__main_dayName);
 __main_registry.SetStringValue("Security\\CHome\\DefaultSettings\\rp5weather\\Page"+page,"day",var__main_dayName);
 var__main_dayNumber = Other.SubString(dateText, dateText.IndexOf(" ",0)-2, 2);
-string monthName = var__main_mounth[(int)(double.Parse(Other.SubString(dateText, 5, 2).Replace("-",""), cul)-1)];
+string monthName = var__main_month[(int)(double.Parse(Other.SubString(dateText, 5, 2).Replace("-",""), cul)-1)];
 var__main_monthName = (monthName == null ? "" : monthName);
 __main_registry.SetStringValue("Software\\Microsoft\\CHome\\rp5weather\\Page"+page,"datetime",var__main_dayNumber+var__main_monthName);
 __main_registry.SetStringValue("Security\\CHome\\DefaultSettings\\rp5weather\\Page"+page,"datetime",var__main_dayNumber+var__main_monthName);
